@@ -1,0 +1,28 @@
+using Xamarin.Forms;
+
+using DRABETRO.ViewModel;
+
+namespace DRABETRO
+{
+	public partial class SpeakerPage : ContentPage
+	{
+		private SpeakersViewModel _vm { get; set; }
+
+		public SpeakerPage()
+		{
+			InitializeComponent();
+
+			_vm = new SpeakersViewModel();
+			BindingContext = _vm;
+
+			SpeakerList.ItemSelected += (sender, e) => {
+				var session = e.SelectedItem as Model.Speaker;
+				if (session != null)
+				{
+					SpeakerList.SelectedItem = null;
+					Navigation.PushAsync (new SessionsPage (session));
+				}
+			};
+		}
+	}
+}

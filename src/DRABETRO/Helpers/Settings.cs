@@ -1,0 +1,31 @@
+using Plugin.Settings;
+using Plugin.Settings.Abstractions;
+
+namespace DRABETRO.Helpers
+{
+	public static class Settings
+	{
+		const string DRABETROVoucher = "summit_2017_Voucher";
+		static readonly string DRABETROVoucherDefault = null;
+
+		private static ISettings AppSettings
+		{
+			get
+			{
+				return CrossSettings.Current;
+			}
+		}
+
+		public static string Voucher_2017
+		{
+			get
+			{
+				return AppSettings.GetValueOrDefault (DRABETROVoucher, DRABETROVoucherDefault);
+			}
+			set
+			{
+				AppSettings.AddOrUpdateValue (DRABETROVoucher, value);
+			}
+		}
+	}
+}

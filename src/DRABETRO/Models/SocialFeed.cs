@@ -1,0 +1,6 @@
+namespace DRABETRO.Model
+{
+    public class SocialFeed
+    {
+    }
+}

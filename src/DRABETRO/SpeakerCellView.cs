@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace DRABETRO {
+	public partial class SpeakerCellView : ContentView {
+
+		public SpeakerCellView ()
+		{
+			InitializeComponent ();
+		}
+	}
+}

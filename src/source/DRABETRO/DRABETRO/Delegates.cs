@@ -1,0 +1,4 @@
+namespace DRABETRO
+{
+    public delegate void NavigationItemSelectedEventHandler(object sender, NavigationItemSelectedEventArgs e);
+}
