@@ -7,6 +7,8 @@ namespace DRABETRO.Helpers
 	{
 		const string DRABETROVoucher = "summit_2017_Voucher";
 		static readonly string DRABETROVoucherDefault = null;
+		const string DRABETROBackendUrl = "backend_url";
+		static readonly string DRABETROBackendUrlDefault = "https://conference-backend.example";
 
 		private static ISettings AppSettings
 		{
@@ -25,6 +27,18 @@ namespace DRABETRO.Helpers
 			set
 			{
 				AppSettings.AddOrUpdateValue (DRABETROVoucher, value);
+			}
+		}
+
+		public static string BackendUrl
+		{
+			get
+			{
+				return AppSettings.GetValueOrDefault (DRABETROBackendUrl, DRABETROBackendUrlDefault);
+			}
+			set
+			{
+				AppSettings.AddOrUpdateValue (DRABETROBackendUrl, value);
 			}
 		}
 	}

@@ -1,4 +1,3 @@
-using DRABETRO.Config;
 using DRABETRO.Helpers;
 using DRABETRO.Model;
 using DRABETRO.Services;

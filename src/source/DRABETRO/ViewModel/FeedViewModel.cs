@@ -64,7 +64,7 @@ namespace DRABETRO.ViewModel
 
         async void initAsync()
         {
-            string BASE_URL = "https://conference-backend.example";
+            string BASE_URL = Helpers.Settings.BackendUrl;
 
             string path = "/twitter";
 

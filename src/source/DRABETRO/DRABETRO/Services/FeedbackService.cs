@@ -83,7 +83,7 @@ namespace DRABETRO.Services
                 FeedbackForm.sessions.Add(session);
             }
 
-            var url = "https://conference-backend.example/feedback";
+            var url = Helpers.Settings.BackendUrl + "/feedback";
             var contentType = "application/json";
             var output = JsonConvert.SerializeObject(FeedbackForm);
             // Creating the HttpClient

@@ -12,7 +12,7 @@ namespace DRABETRO.Services
 {
     public class OnlineService : IOnlineService
     {
-        readonly string BASE_URL = "https://conference-backend.example";
+        readonly string BASE_URL = Helpers.Settings.BackendUrl;
 
         public async Task<SessionWrapper> GetAllSessions()
         {

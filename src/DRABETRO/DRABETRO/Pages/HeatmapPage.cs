@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace DRABETRO
+{
+    public class HeatmapPage : ContentPage
+    {
+        public HeatmapPage()
+        {
+            Title = "Heatmap";
+        }
+    }
+}
