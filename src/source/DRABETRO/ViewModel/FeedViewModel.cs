@@ -81,7 +81,7 @@ namespace DRABETRO.ViewModel
                     Device.BeginInvokeOnMainThread(() => { IsLoading = false; });
                 }
             }
-            catch (WebException ex) {
+            catch (HttpRequestException ex) {
                 Device.BeginInvokeOnMainThread(() => { IsLoading = false; });
             }
 

@@ -109,7 +109,7 @@ namespace DRABETRO.Services
                     };
                 }
             }
-            catch (WebException ex)
+            catch (HttpRequestException ex)
             {
                 return new FeedbackWrapper()
                 {

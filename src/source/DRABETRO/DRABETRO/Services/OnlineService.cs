@@ -43,7 +43,7 @@ namespace DRABETRO.Services
                     };
                 }
             }
-            catch (WebException ex)
+            catch (HttpRequestException ex)
             {
                 return new SessionWrapper()
                 {
