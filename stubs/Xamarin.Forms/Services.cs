@@ -40,9 +40,14 @@ namespace Xamarin.Forms
         static readonly List<Type> registered = new List<Type>();
         static readonly Dictionary<Type, object> instances = new Dictionary<Type, object>();
 
+        // a new registration (a new start of the app) gets a new instance
         public static void Register<T>() where T : class
         {
-            lock (registered) if (!registered.Contains(typeof(T))) registered.Add(typeof(T));
+            lock (registered)
+            {
+                if (!registered.Contains(typeof(T))) registered.Add(typeof(T));
+                instances.Remove(typeof(T));
+            }
         }
 
         public static T Get<T>() where T : class

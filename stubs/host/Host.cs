@@ -212,7 +212,7 @@ public sealed class Host : SynchronizationContext, IPlatformServices
         {
             case Label label:
                 var text = label.FormattedText?.ToString() ?? label.Text;
-                return string.IsNullOrWhiteSpace(text) ? new string[0] : new[] { text.Trim() };
+                return string.IsNullOrWhiteSpace(text) ? new string[0] : new[] { text.Replace("\r", "").Trim() };
             case Button button:
                 return new[] { $"{Number(button)} <{button.Text}>{(button.IsEnabled ? "" : " (disabled)")}" };
             case Editor editor:
@@ -224,7 +224,7 @@ public sealed class Host : SynchronizationContext, IPlatformServices
                 if (source == null && fill == null) return new string[0];
                 return new[] { (tappable ? Number(image) + " " : "") + "Image " + (source ?? "fill " + fill) };
             case BoxView box:
-                return new[] { "BoxView " + box.BackgroundColor };
+                return new[] { box.HeightRequest == 1 ? "────" : "BoxView " + box.BackgroundColor };
             case Map map:
                 var c = map.VisibleRegion.Center;
                 return new[] { $"Map centre {c.Latitude:F6}, {c.Longitude:F6}, {map.VisibleRegion.LatitudeDegrees:F4}° x {map.VisibleRegion.LongitudeDegrees:F4}°" }
