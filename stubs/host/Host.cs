@@ -88,7 +88,7 @@ public sealed class Host : SynchronizationContext, IPlatformServices
         public void OnCompleted() { }
     }
 
-    // waits until the app is idle (no UI work, no request, the same screen three times) and prints the screen
+    // waits until the app is idle (no UI or queued work, no request, the same screen three times) and prints the screen
     public string Screen()
     {
         string last = null;
@@ -97,7 +97,7 @@ public sealed class Host : SynchronizationContext, IPlatformServices
         while (!Crashed)
         {
             Thread.Sleep(60);
-            if (Volatile.Read(ref pending) > 0 || Volatile.Read(ref requests) > 0) { stable = 0; continue; }
+            if (Volatile.Read(ref pending) > 0 || Volatile.Read(ref requests) > 0 || ThreadPool.PendingWorkItemCount > 0) { stable = 0; continue; }
             var screen = Invoke(Render);
             if (screen == last && ++stable >= 3 || DateTime.UtcNow > deadline) return screen;
             if (screen != last) stable = 0;

@@ -21,9 +21,7 @@ namespace DRABETRO {
 			throw new NotImplementedException();
 		}
 	}
-}
 
-namespace DRABETRO {
 	class LocationsVisibleConverter : IValueConverter {
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
 			return !String.IsNullOrWhiteSpace((value as Session)?.location?.name);
