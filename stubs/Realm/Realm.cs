@@ -66,8 +66,6 @@ namespace Realms
 
         Realm(Store store) { this.store = store; }
 
-        public RealmConfiguration Config => store.Config;
-
         public static Realm GetInstance(RealmConfiguration config = null)
         {
             config = config ?? new RealmConfiguration();
@@ -85,7 +83,6 @@ namespace Realms
         }
 
         public T Find<T>(long? primaryKey) where T : RealmObject => Find<T>((object)primaryKey);
-        public T Find<T>(string primaryKey) where T : RealmObject => Find<T>((object)primaryKey);
 
         T Find<T>(object key)
         {

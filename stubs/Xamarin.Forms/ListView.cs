@@ -36,8 +36,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty DetailProperty = BindableProperty.Create("Detail", typeof(string), typeof(TextCell));
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
         public string Detail { get { return (string)GetValue(DetailProperty); } set { SetValue(DetailProperty, value); } }
-        public Color TextColor { get; set; }
-        public Color DetailColor { get; set; }
     }
 
     public class SelectedItemChangedEventArgs : EventArgs
@@ -87,7 +85,6 @@ namespace Xamarin.Forms
 
         public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
         public event EventHandler<ItemTappedEventArgs> ItemTapped;
-        public event EventHandler Refreshing;
 
         // what a tap on a row does: the item becomes the selected one, then ItemTapped is raised
         public void NotifyRowTapped(Cell cell)
@@ -102,11 +99,8 @@ namespace Xamarin.Forms
         {
             if (!IsPullToRefreshEnabled || RefreshCommand?.CanExecute(null) == false) return;
             IsRefreshing = true;
-            Refreshing?.Invoke(this, EventArgs.Empty);
             RefreshCommand?.Execute(null);
         }
-
-        public void EndRefresh() => IsRefreshing = false;
 
         void Follow(object oldSource, object newSource)
         {

@@ -18,14 +18,11 @@ namespace Xamarin.Forms
         public bool IsEnabled { get { return (bool)GetValue(IsEnabledProperty); } set { SetValue(IsEnabledProperty, value); } }
         public object CommandParameter { get; set; }
         public string Text { get; set; }
-        public FileImageSource Icon { get; set; }
-        public event EventHandler Clicked;
 
         public void Activate()
         {
             if (!IsEnabled) return;
             Command?.Execute(CommandParameter);
-            Clicked?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -46,13 +43,9 @@ namespace Xamarin.Forms
 
         public string Title { get; set; }
         public FileImageSource Icon { get; set; }
-        public Thickness Padding { get; set; }
         public IList<ToolbarItem> ToolbarItems { get; }
         public INavigation Navigation => this as NavigationPage ?? (Parent as Page)?.Navigation;
         internal override IEnumerable<Element> LogicalChildren => ToolbarItems;
-
-        public event EventHandler Appearing;
-        public event EventHandler Disappearing;
 
         protected virtual void OnAppearing() { }
         protected virtual void OnDisappearing() { }
@@ -62,7 +55,6 @@ namespace Xamarin.Forms
             if (shown) return;
             shown = true;
             OnAppearing();
-            Appearing?.Invoke(this, EventArgs.Empty);
         }
 
         public virtual void SendDisappearing()
@@ -70,10 +62,7 @@ namespace Xamarin.Forms
             if (!shown) return;
             shown = false;
             OnDisappearing();
-            Disappearing?.Invoke(this, EventArgs.Empty);
         }
-
-        internal bool IsShown => shown;
 
         // Swaps the page on screen inside a container that is itself shown.
         internal void Swap(Page gone, Page shows)
@@ -131,7 +120,6 @@ namespace Xamarin.Forms
         public Color BarTextColor { get; set; }
         public IReadOnlyList<Page> NavigationStack => stack.ToList();
         public Page CurrentPage => stack.LastOrDefault();
-        public Page RootPage => stack.FirstOrDefault();
         internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Concat(stack.ToList());
 
         public Task PushAsync(Page page)

@@ -85,12 +85,6 @@ namespace Xamarin.Forms
                 });
         }
 
-        public static void Unsubscribe<TSender, TArgs>(object subscriber, string message) where TSender : class
-        {
-            lock (subscriptions)
-                subscriptions.RemoveAll(s => s.Subscriber.Target == subscriber && s.Message == message && s.Sender == typeof(TSender) && s.Args == typeof(TArgs));
-        }
-
         public static void Send<TSender, TArgs>(TSender sender, string message, TArgs args) where TSender : class
         {
             List<Subscription> matching;

@@ -31,8 +31,6 @@ namespace Xamarin.Forms
         public static readonly Color White = new Color(1, 1, 1);
         public static readonly Color Black = new Color(0, 0, 0);
 
-        public static Color FromRgb(int r, int g, int b) => new Color(r / 255.0, g / 255.0, b / 255.0);
-
         public static Color FromHex(string hex)
         {
             hex = hex.TrimStart('#');
@@ -96,13 +94,11 @@ namespace Xamarin.Forms
         public static ImageSource FromFile(string file) => new FileImageSource { File = file };
         public static ImageSource FromUri(Uri uri) => new UriImageSource { Uri = uri };
         public static ImageSource FromStream(Func<Stream> stream) => new StreamImageSource { Stream = t => Task.FromResult(stream()) };
-        public static implicit operator ImageSource(string file) => FromFile(file);
     }
 
     public sealed class FileImageSource : ImageSource
     {
         public string File { get; set; }
-        public static implicit operator FileImageSource(string file) => (FileImageSource)FromFile(file);
         public override string ToString() => File;
     }
 

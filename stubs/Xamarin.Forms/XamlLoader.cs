@@ -179,7 +179,6 @@ namespace Xamarin.Forms.Xaml
         static object Value(string text, Context context)
         {
             if (!text.StartsWith("{")) return text;
-            if (text.StartsWith("{}")) return text.Substring(2);
             var body = text.Substring(1, text.Length - 2).Trim();
             var space = body.IndexOf(' ');
             var kind = space < 0 ? body : body.Substring(0, space);
