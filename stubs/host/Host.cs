@@ -128,7 +128,9 @@ public sealed class Host : SynchronizationContext, IPlatformServices
                 tabs.CurrentPage = tabs.Children[n - 1];
                 return null;
             case "back":
-                return navigation?.NavigationStack.Count > 1 ? Ignore(navigation.PopAsync()) : "nothing to go back to";
+                if (!(navigation?.NavigationStack.Count > 1)) return "nothing to go back to";
+                navigation.PopAsync();
+                return null;
             case "refresh":
                 var list = Views(Page.Content).OfType<ListView>().FirstOrDefault(l => l.IsPullToRefreshEnabled);
                 if (list == null) return "nothing to refresh here";
@@ -136,7 +138,9 @@ public sealed class Host : SynchronizationContext, IPlatformServices
                 return null;
             case "scroll":
                 var scroll = Views(Page.Content).OfType<ScrollView>().FirstOrDefault();
-                return scroll == null ? "nothing to scroll here" : Ignore(scroll.ScrollToAsync(0, n, false));
+                if (scroll == null) return "nothing to scroll here";
+                scroll.ScrollToAsync(0, n, false);
+                return null;
             case "type":
                 if (!(target is Editor editor) || words.Length < 3) return "usage: type N TEXT, N an editor";
                 editor.Text = words[2];
@@ -146,7 +150,10 @@ public sealed class Host : SynchronizationContext, IPlatformServices
                 {
                     case Cell cell: ((ListView)cell.Parent).NotifyRowTapped(cell); return null;
                     case Button button: button.SendClicked(); return null;
-                    case ToolbarItem item: return item.IsEnabled ? Ignore(item) : item.Text + " is disabled";
+                    case ToolbarItem item:
+                        if (!item.IsEnabled) return item.Text + " is disabled";
+                        item.Activate();
+                        return null;
                     case View view:
                         foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>()) tap.SendTapped(view);
                         return null;
@@ -156,8 +163,6 @@ public sealed class Host : SynchronizationContext, IPlatformServices
                 return "commands: tab N, tap N, type N TEXT, back, refresh, scroll Y, show, quit";
         }
     }
-
-    static string Ignore(object task) { (task as ToolbarItem)?.Activate(); return null; }
 
     ContentPage Page
     {
