@@ -54,7 +54,7 @@ namespace Xamarin.Forms
     public class ListView : View
     {
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create("ItemsSource", typeof(IEnumerable), typeof(ListView), null,
-            propertyChanged: (b, o, n) => ((ListView)b).Follow(o, n));
+            propertyChanged: (b, o, n) => ((ListView)b).Follow());
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create("SelectedItem", typeof(object), typeof(ListView), null,
             BindingMode.OneWayToSource, propertyChanged: (b, o, n) => ((ListView)b).ItemSelected?.Invoke(b, new SelectedItemChangedEventArgs(n)));
         public static readonly BindableProperty IsPullToRefreshEnabledProperty = BindableProperty.Create("IsPullToRefreshEnabled", typeof(bool), typeof(ListView), false);
@@ -75,7 +75,7 @@ namespace Xamarin.Forms
         public ICommand RefreshCommand { get { return (ICommand)GetValue(RefreshCommandProperty); } set { SetValue(RefreshCommandProperty, value); } }
         public DataTemplate ItemTemplate { get { return itemTemplate; } set { itemTemplate = value; Rebuild(); } }
         public DataTemplate GroupHeaderTemplate { get { return groupHeaderTemplate; } set { groupHeaderTemplate = value; Rebuild(); } }
-        public bool IsGroupingEnabled { get { return isGroupingEnabled; } set { isGroupingEnabled = value; Follow(ItemsSource, ItemsSource); } }
+        public bool IsGroupingEnabled { get { return isGroupingEnabled; } set { isGroupingEnabled = value; Follow(); } }
         public BindingBase GroupDisplayBinding { get; set; }
         public int RowHeight { get; set; } = -1;
         public bool HasUnevenRows { get; set; }
@@ -102,15 +102,16 @@ namespace Xamarin.Forms
             RefreshCommand?.Execute(null);
         }
 
-        void Follow(object oldSource, object newSource)
+        // follows the items and, when grouped, each group, and makes the cells anew
+        void Follow()
         {
             lock (followed)
             {
                 foreach (var list in followed) list.CollectionChanged -= OnCollectionChanged;
                 followed.Clear();
-                Add(newSource);
+                Add(ItemsSource);
                 if (isGroupingEnabled)
-                    foreach (var group in Items(newSource)) Add(group);
+                    foreach (var group in Items(ItemsSource)) Add(group);
             }
             Rebuild();
         }
@@ -122,7 +123,7 @@ namespace Xamarin.Forms
             followed.Add(changing);
         }
 
-        void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => Follow(ItemsSource, ItemsSource);
+        void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => Follow();
 
         static List<object> Items(object list)
         {
