@@ -15,10 +15,16 @@ namespace DRABETRO.Tests
             var data = Directory.CreateTempSubdirectory("drabetro-data").FullName;
             foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data")))
                 File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            return StartBackend(data);
+        });
+
+        // a backend stand-in on its own data folder; one without data files answers with an error status
+        public static string StartBackend(string data)
+        {
             var app = BackendProgram.Create(new[] { "--urls", "http://127.0.0.1:0", "--data", data });
             app.StartAsync().Wait();
             return app.Urls.First();
-        });
+        }
 
         public static string BackendUrl => backend.Value;
         public readonly List<string> Log = new();

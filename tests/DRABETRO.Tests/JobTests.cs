@@ -1,4 +1,5 @@
 using DRABETRO.Services;
+using DRABETRO.ViewModel;
 using Xamarin.Forms;
 using Xunit;
 
@@ -21,6 +22,9 @@ namespace DRABETRO.Tests
             Assert.Contains("Anna Berger  @aberger | Danke für die vielen Fragen zur Keynote. | 23.11.2017 10:40", app.Run("refresh"));
             app.Tap("@aberger");
             Assert.Contains("OPEN https://twitter.com/aberger/status/934002", app.Log);
+
+            var failing = new AppRun(AppRun.StartBackend(Directory.CreateTempSubdirectory("drabetro-nodata").FullName));
+            Assert.DoesNotContain("(refreshing)", failing.Screen);
         }
 
         [Fact]
@@ -32,6 +36,13 @@ namespace DRABETRO.Tests
                 "[3] Offline-Daten mit Realm | Saal 2 | 10:30 – 12:00 | Image fill #34495E | WORKSHOP\n", sessions);
             Assert.Contains("-- 24. November, 12:00 --\n[5] Mittagspause | Foyer | 12:00 – 13:00\n", sessions);
             Assert.Empty(app.Log);
+
+            var model = (SessionOverviewModel)((NavigationPage)((TabbedPage)Application.Current.MainPage).Children[1]).CurrentPage.BindingContext;
+            var ui = new ManualResetEventSlim();
+            Device.BeginInvokeOnMainThread(ui.Wait);
+            Task.Run(model.initAsync).Wait(); // shows the stored sessions, then the downloaded ones
+            ui.Set();
+            Assert.Equal(sessions, app.Run("show"));
 
             var offline = new AppRun(AppRun.DeadUrl(), app.Home);
             Assert.Equal(sessions.Substring(sessions.IndexOf("----")), offline.Run("tab 2").Substring(offline.Screen.IndexOf("----")));
@@ -81,6 +92,13 @@ namespace DRABETRO.Tests
                 Assert.Contains("Offline-Daten mit Realm", screen);
                 Assert.DoesNotContain("Xamarin.Forms in der Praxis", screen);
             }
+
+            var persistence = DependencyService.Get<IPersistenceService>();
+            persistence.UpdateAllSessions(persistence.GetAllSessions().Sessions.Where(s => s.id == 2).ToList());
+            app.Run("back");
+            app.Run("back");
+            Assert.DoesNotContain("Anna Berger", app.Tap("Speaker"));
+            Assert.Contains("[1] Image profile_generic.png | Jonas Keller\n[2] Image profile_generic.png | Lea Wolf\n", app.Screen);
         }
 
         [Fact]
@@ -88,6 +106,9 @@ namespace DRABETRO.Tests
         {
             var app = new AppRun();
             var start = app.Run("tab 3");
+            var voucher = (VoucherViewModel)((NavigationPage)((TabbedPage)Application.Current.MainPage).Children[2]).CurrentPage.BindingContext;
+            var changed = new List<string>();
+            voucher.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
             Assert.Contains("Image giveaway\nFülle den Feedback-Bogen aus", start);
             Assert.Contains("<Zum Feedback-Bogen>", start);
 
@@ -110,6 +131,7 @@ namespace DRABETRO.Tests
             Assert.Contains($"Image (image from a stream)\n{Helpers.Settings.Voucher_2017}\nDanke, \nfür dein Feedback!", done);
             Assert.StartsWith("DRB-", Helpers.Settings.Voucher_2017);
             Assert.DoesNotContain("Zum Feedback-Bogen", done);
+            Assert.Contains(nameof(VoucherViewModel.VoucherExists), changed);
         }
 
         [Fact]
@@ -126,6 +148,9 @@ namespace DRABETRO.Tests
             DependencyService.Get<IFeedbackService>().UpdateFeedbackForSessionId(99, 3); // a session the backend does not hold
             app.Run("back");
             app.Tap("Zum Feedback-Bogen");
+            Assert.Contains("[1] Submit (disabled)", app.Screen);
+            Assert.Contains("In der Detailansicht können Sterne für die einzelnen Sessions vergeben werden.", app.Screen);
+            app.Tap("star_clear.png", 0);
             app.Tap("Submit");
             Assert.Contains("ALERT Error: An error occurred while uploading the feedback data. [OK]", app.Log);
             Assert.Null(Helpers.Settings.Voucher_2017);

@@ -78,6 +78,8 @@ namespace DRABETRO.Services
                 {
                     // Wipe all data and replace by new
                     realm.RemoveAll<RealmSession>();
+                    realm.RemoveAll<RealmSpeaker>();
+                    realm.RemoveAll<RealmLocation>();
                 }
                 foreach (var session in Sessions)
                 {

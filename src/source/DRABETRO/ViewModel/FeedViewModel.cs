@@ -78,8 +78,8 @@ namespace DRABETRO.ViewModel
 
                 if (result.IsSuccessStatusCode) {
                     TweetFeed = JsonConvert.DeserializeObject<IList<TwitterFeed>>(await result.Content.ReadAsStringAsync());
-                    Device.BeginInvokeOnMainThread(() => { IsLoading = false; });
                 }
+                Device.BeginInvokeOnMainThread(() => { IsLoading = false; });
             }
             catch (HttpRequestException ex) {
                 Device.BeginInvokeOnMainThread(() => { IsLoading = false; });

@@ -116,8 +116,10 @@ namespace DRABETRO.ViewModel
 
         private void populateList(IList<Model.Session> Items)
         {
-			if (GroupedSessions.Count > 0)
-                GroupedSessions.Clear();
+			Device.BeginInvokeOnMainThread(() => {
+				if (GroupedSessions.Count > 0)
+					GroupedSessions.Clear();
+			});
 
 			var sessionsGroupedBy = Items.Where(arg =>
 			{

@@ -49,7 +49,7 @@ namespace DRABETRO.ViewModel
             if (Helpers.Settings.Voucher_2017 != null)
             {
                 VoucherCode = Helpers.Settings.Voucher_2017;
-                _voucherExists = true;
+                VoucherExists = true;
             }
         }
     }

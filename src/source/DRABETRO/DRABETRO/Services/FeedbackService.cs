@@ -65,8 +65,10 @@ namespace DRABETRO.Services
             {
                 var session = realm.Find<RealmSession>(feedback.sessionid)?.toSession();
                 if (session != null)
+                {
                     session.feedback = feedback.stars;
-                sessions.Add(session);
+                    sessions.Add(session);
+                }
             }
             return (sessions);
         }
