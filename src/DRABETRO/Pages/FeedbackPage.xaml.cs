@@ -33,7 +33,7 @@ namespace DRABETRO
 
 		void ToFeedBackButton_Clicked(object sender, EventArgs e)
 		{
-            Navigation.PushAsync(new FeedbackArcPage());
+            Navigation.PushAsync(new FeedbackFormPage());
 		}
 
 

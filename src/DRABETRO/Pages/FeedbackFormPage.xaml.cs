@@ -7,11 +7,11 @@ using DRABETRO.ViewModel;
 namespace DRABETRO
 {
 	[XamlCompilation (XamlCompilationOptions.Compile)]
-	public partial class FeedbackArcPage : ContentPage
+	public partial class FeedbackFormPage : ContentPage
 	{
 		FeedbackViewModel _vm;
 		public Command SubmitCommand;
-		public FeedbackArcPage ()
+		public FeedbackFormPage ()
 		{
 			InitializeComponent ();
 			if (Device.OS == TargetPlatform.iOS) {
@@ -25,7 +25,7 @@ namespace DRABETRO
 			_vm = new FeedbackViewModel (new Command(()=>Navigation.PopAsync()));
 			BindingContext = _vm;
 			SubmitCommand = _vm.Submit;
-			_vm.PropertyChanged += FeedbackArcPage_PropertyChanged;
+			_vm.PropertyChanged += FeedbackFormPage_PropertyChanged;
 			ListViewSessions.HeightRequest = 0;
 			ListViewSessions.ItemSelected += (sender, e) => {
 				if (e.SelectedItem == null)
@@ -40,7 +40,7 @@ namespace DRABETRO
 			_vm?.Refresh();
 		}
 
-		void FeedbackArcPage_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		void FeedbackFormPage_PropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			if (e.PropertyName == "Sessions") {
 				var elements = _vm?.Sessions?.Count ?? 0;
