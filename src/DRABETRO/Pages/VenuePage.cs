@@ -10,22 +10,22 @@ namespace DRABETRO
         {
             Title = "Veranstaltungsort";
 
-            var priretroDeutschland = new Position(49.185251, 9.172550);
-            var map = new Map(MapSpan.FromCenterAndRadius(priretroDeutschland, Distance.FromKilometers(2)))
+            var venuePosition = new Position(49.185251, 9.172550);
+            var map = new Map(MapSpan.FromCenterAndRadius(venuePosition, Distance.FromKilometers(2)))
             {
                 IsShowingUser = false,
                 MapType = MapType.Street,
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
-            var melbetia = new Pin
+            var venuePin = new Pin
             {
                 Type = PinType.Place,
-                Position = priretroDeutschland,
+                Position = venuePosition,
                 Label = "musterhaus",
                 Address = "Muster Handel eG"
             };
 
-            map.Pins.Add(melbetia);
+            map.Pins.Add(venuePin);
 
             var layout = new StackLayout
             {
