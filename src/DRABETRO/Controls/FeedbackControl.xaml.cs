@@ -8,7 +8,7 @@ namespace DRABETRO
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class FeedbackControl : ContentView
 	{
-		public Command ImageTipped;
+		public Command ImageTapped;
 		private readonly ImageSource _star_filled = ImageSource.FromFile("star_fill.png");
 		private readonly ImageSource _star_cleared = ImageSource.FromFile("star_clear.png");
 
@@ -41,7 +41,7 @@ namespace DRABETRO
 		{
 			InitializeComponent();
 
-			ImageTipped = new Command(obj =>
+			ImageTapped = new Command(obj =>
 			{
 				if (Touchable)
 				{
@@ -67,7 +67,7 @@ namespace DRABETRO
 		{
 			return new TapGestureRecognizer ()
 			{
-				Command = ImageTipped,
+				Command = ImageTapped,
 				CommandParameter = parameter,
 			};
 		}

@@ -17,9 +17,8 @@ namespace DRABETRO
             this.session = session;
             _vm = new SessionDetailViewModel(session);
             this.BindingContext = _vm;
-            ListViewSpeakers.ItemSelected += SpeakerViewTabbed;
+            ListViewSpeakers.ItemSelected += SpeakerViewTapped;
             var numberOfSpeaker = _vm?.Session?.speakers?.Count ?? 0;
-            var location = _vm?.Session?.location;
 
             var adjustHeight = Device.RuntimePlatform != Device.Android ? 1 : -numberOfSpeaker - 1;
             ListViewSpeakers.HeightRequest = (numberOfSpeaker * ListViewSpeakers.RowHeight) - adjustHeight;
@@ -37,13 +36,13 @@ namespace DRABETRO
             MainScroll.Scrolled -= MainScroll_Scrolled;
         }
 
-        void SpeakerViewTabbed(object sender, SelectedItemChangedEventArgs e)
+        void SpeakerViewTapped(object sender, SelectedItemChangedEventArgs e)
         {
-            var speakerView = e.SelectedItem as Speaker;
-            if (speakerView != null)
+            var speaker = e.SelectedItem as Speaker;
+            if (speaker != null)
             {
                 ListViewSpeakers.SelectedItem = null;
-                Navigation.PushAsync(new SessionsPage(speakerView));
+                Navigation.PushAsync(new SessionsPage(speaker));
             }
         }
 

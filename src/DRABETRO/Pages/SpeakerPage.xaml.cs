@@ -16,11 +16,11 @@ namespace DRABETRO
 			BindingContext = _vm;
 
 			SpeakerList.ItemSelected += (sender, e) => {
-				var session = e.SelectedItem as Model.Speaker;
-				if (session != null)
+				var speaker = e.SelectedItem as Model.Speaker;
+				if (speaker != null)
 				{
 					SpeakerList.SelectedItem = null;
-					Navigation.PushAsync (new SessionsPage (session));
+					Navigation.PushAsync (new SessionsPage (speaker));
 				}
 			};
 		}

@@ -70,7 +70,7 @@ namespace DRABETRO.Services
                     sessions.Add(session);
                 }
             }
-            return (sessions);
+            return sessions;
         }
 
         public async Task<FeedbackWrapper> SubmitFeedback(int catering, int organisation, string comment)
@@ -78,16 +78,16 @@ namespace DRABETRO.Services
             var realm = GetRealmInstance();
             var r = realm.All<RealmFeedback>();
 
-            var FeedbackForm = new FeedbackForm() { catering = catering, organisation = organisation, comment = comment, sessions = new List<FeedbackFormSessionRating>() };
+            var feedbackForm = new FeedbackForm() { catering = catering, organisation = organisation, comment = comment, sessions = new List<FeedbackFormSessionRating>() };
             foreach (var feedback in r)
             {
                 var session = new FeedbackFormSessionRating() { session = new FeedbackFormSession() { id = feedback.sessionid }, stars = feedback.stars };
-                FeedbackForm.sessions.Add(session);
+                feedbackForm.sessions.Add(session);
             }
 
             var url = Helpers.Settings.BackendUrl + "/feedback";
             var contentType = "application/json";
-            var output = JsonConvert.SerializeObject(FeedbackForm);
+            var output = JsonConvert.SerializeObject(feedbackForm);
             // Creating the HttpClient
             HttpClient client = new HttpClient();
             try

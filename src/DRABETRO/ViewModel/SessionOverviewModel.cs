@@ -82,10 +82,10 @@ namespace DRABETRO.ViewModel
 		{
 			var persSvc = DependencyService.Get<IPersistenceService>();
 
-			var sessions1 = persSvc.GetAllSessions();
-			if(sessions1.Status != StatusCode.Error)
+			var storedSessions = persSvc.GetAllSessions();
+			if(storedSessions.Status != StatusCode.Error)
 			{
-				populateList(sessions1.Sessions);
+				populateList(storedSessions.Sessions);
 			}
 
 			if (speaker == null)
@@ -95,8 +95,8 @@ namespace DRABETRO.ViewModel
 		async Task downloadSessions()
 		{
 		    IsBusy = true;
-            var onlinewSvc = DependencyService.Get<IOnlineService>();
-            var sessions = await onlinewSvc.GetAllSessions();
+            var onlineSvc = DependencyService.Get<IOnlineService>();
+            var sessions = await onlineSvc.GetAllSessions();
 
 			if (sessions.Status == StatusCode.Success)
 			{
